@@ -1,0 +1,38 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace DalviDor.Dialogs
+{
+    /// <summary>
+    /// Binds a radio button to one enum value. The parameter names that value, and it is compared
+    /// with the value's name ignoring case.
+    /// </summary>
+    public class EnumMatchToBooleanConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value == null || parameter == null)
+                return false;
+
+            string checkValue = value.ToString();
+            string targetValue = parameter.ToString();
+            return checkValue.Equals(targetValue,
+                     StringComparison.InvariantCultureIgnoreCase);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value == null || parameter == null)
+                return null;
+
+            bool useValue = (bool)value;
+            string targetValue = parameter.ToString();
+            // Only a checked button yields an enum value; unchecking returns null.
+            if (useValue)
+                return Enum.Parse(targetType, targetValue);
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using DalviDor.Dialogs;
+
+namespace DalviDor.Services;
+
+/// <summary>
+/// Shows toast pop-ups and the connection-failure window, keeping open toasts alive until they
+/// close.
+/// </summary>
+public class NotificationService : INotificationService
+{
+    private FailedToConnectMessageForm _unableToShow;
+
+    public void ShowNotification(string title, string message)
+    {
+        var toast = new ToastForm(title, message)
+        {
+            TopMost = true
+        };
+        toast.FormClosed += Form_FormClosed;
+        // Keyed by the toast's Key, so adding a second toast with a key already present throws.
+        _notifications.Add(toast.Key, toast);
+
+        toast.ShowNotifications();
+    }
+
+    private readonly Dictionary<string, Form> _notifications = new();
+
+    /// <summary>
+    /// Drops the closed toast from the open set and releases it.
+    /// </summary>
+    private void Form_FormClosed(object sender, FormClosedEventArgs e)
+    {
+        var f = sender as ToastForm;
+        if (f == null)
+            return;
+
+        _notifications.Remove(f.Key);
+
+        f.Dispose();
+    }
+
+    /// <summary>
+    /// Each call replaces the field, so only the most recent failure window is cleared when closed.
+    /// </summary>
+    public void ShowUnableToConnectNotification()
+    {
+        _unableToShow = new FailedToConnectMessageForm();
+        _unableToShow.Closed += _unableToShow_Closed;
+        _unableToShow.Show();
+    }
+
+    /// <summary>
+    /// Unhooks, disposes and clears the field so the window can be garbage collected.
+    /// </summary>
+    private void _unableToShow_Closed(object sender, System.EventArgs e)
+    {
+        _unableToShow.Closed -= _unableToShow_Closed;
+        _unableToShow.Dispose();
+        _unableToShow = null;
+    }
+}
