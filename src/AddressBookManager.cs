@@ -424,6 +424,9 @@ namespace DalviDor
                   // Completing the buffer lets it drain the messages it still holds; Wait blocks
                   // until that has happened.
                   addressBookBuffer.Completion.Wait();
+                  // The action block completes once the buffer has handed it everything; waiting
+                  // for it too lets the last changes reach Outlook.
+                  ManageOutlookAddressBook.Completion.Wait();
                }
                catch (Exception) { }
             }

@@ -23,6 +23,14 @@ namespace DalviDor
          All
       }
 
+      public enum AppointmentEditCreateOption
+      {
+         Invalid = -1,
+         None,
+         AutoCreate,
+         EditAndCreate
+      }
+
       public enum HistoryEmailRecordingOption
       {
          Invalid = -1,
@@ -101,6 +109,14 @@ namespace DalviDor
          }
       }
 
+      public static string AAAPPOINTMENTEDITCREATE
+      {
+         get
+         {
+            return $"{currentUserId}_EMAIL/ACTEMAIL/APPOINTMENTEDITCREATEOPTION";
+         }
+      }
+
       public static string QAHISTORYTYPE
       {
          get
@@ -165,6 +181,14 @@ namespace DalviDor
          get
          {
             return AsHistoryEmailRecordingOption(AASENTHISTORYTYPE);
+         }
+      }
+
+      public static AppointmentEditCreateOption AppointmentEditCreateOptions
+      {
+         get
+         {
+            return AsAppointmentEditCreateOption(AAAPPOINTMENTEDITCREATE);
          }
       }
 
@@ -344,6 +368,33 @@ namespace DalviDor
          catch (Exception e)
          {
             _log.WriteDebug(LOG_SOURCE, $"AsHistoryContactsOption * failed {e.Message}");
+         }
+
+         return option;
+      }
+
+      /// <summary>
+      /// Read like the contacts option: a missing key leaves Invalid, and the value parses
+      /// ignoring case.
+      /// </summary>
+      private static AppointmentEditCreateOption AsAppointmentEditCreateOption(string optionKey)
+      {
+         _log.WriteDebug(LOG_SOURCE, $"AsAppointmentEditCreateOption * {optionKey}");
+
+         AppointmentEditCreateOption option = AppointmentEditCreateOption.Invalid;
+
+         try
+         {
+            if (Globals.ThisAddIn.addinAPIHelper.Preferences.ContainsKey(optionKey))
+            {
+               Enum.TryParse<AppointmentEditCreateOption>(Globals.ThisAddIn.addinAPIHelper.Preferences[optionKey].Value.ToString(), true, out option);
+            }
+
+            _log.WriteDebug(LOG_SOURCE, $"AsAppointmentEditCreateOption * result {option.ToString()}");
+         }
+         catch (Exception e)
+         {
+            _log.WriteDebug(LOG_SOURCE, $"AsAppointmentEditCreateOption * failed {e.Message}");
          }
 
          return option;

@@ -50,6 +50,18 @@ namespace DalviDor
         public event EventHandler<InvalidateEventArgs> InvalidateControl;
 
         /// <summary>
+        /// Keeps the window and wires its handlers; Close is raised when the window closes.
+        /// </summary>
+        public OutlookExplorer(Outlook.Explorer explorer)
+        {
+            m_Explorer = explorer;
+            m_Explorer.FolderSwitch += OutlookExplorer_FolderSwitch;
+            m_Explorer.SelectionChange += OutlookExplorer_SelectionChange;
+            ((Outlook.ExplorerEvents_10_Event)m_Explorer).Close += () => Close?.Invoke(this, EventArgs.Empty);
+            InvalidateControl += OutlookExplorer_InvalidateControl;
+        }
+
+        /// <summary>
         /// Only logs. Every failure, including a null explorer or folder, is caught and logged.
         /// </summary>
         private void OutlookExplorer_FolderSwitch()

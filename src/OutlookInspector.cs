@@ -58,6 +58,16 @@ namespace DalviDor
         public event EventHandler Close;
         public event EventHandler<InvalidateEventArgs> InvalidateControl;
 
+        /// <summary>
+        /// Keeps the window and wires its handler; Close is raised when the window closes.
+        /// </summary>
+        public OutlookInspector(Outlook.Inspector inspector)
+        {
+            m_Inspector = inspector;
+            ((Outlook.InspectorEvents_10_Event)m_Inspector).Close += () => Close?.Invoke(this, EventArgs.Empty);
+            InvalidateControl += OutlookInspector_InvalidateControl;
+        }
+
         /*
        * Handler for the Inspector InvalidateControl event.
        */

@@ -351,6 +351,8 @@ namespace DalviDor
     {
         private Office.IRibbonUI ribbon;
 
+        public Office.IRibbonUI RibbonUI => ribbon;
+
 
         public Ribbon()
         {

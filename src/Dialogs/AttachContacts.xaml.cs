@@ -1,5 +1,4 @@
-using act.web.api.contracts;
-using DalviDor.Entities;
+using Act.Outlook.WebAPI.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -323,7 +322,7 @@ namespace DalviDor.Dialogs
                     }
                 });
             }
-            catch (act.web.api.contracts.apiException exp)
+            catch (Act.Outlook.WebAPI.Exceptions.WebApiException exp)
             {
                 _log.WriteDebug(LOG_SOURCE, $"BtnNewContact_Click @ apiException: {exp.StatusCode} {exp.Message}");
             }

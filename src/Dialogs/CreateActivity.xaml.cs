@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
-using act.web.api.contracts;
+using Act.Outlook.WebAPI.Contracts;
 using DalviDor.Properties;
 
 

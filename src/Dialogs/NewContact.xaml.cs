@@ -9,7 +9,7 @@ namespace DalviDor.Dialogs
         /// Stays null until OK is pressed, so a cancelled dialog hands the caller null through
         /// TheContact.
         /// </summary>
-        internal act.web.api.contracts.Contact theContact = null;
+        internal Act.Outlook.WebAPI.Contracts.Contact theContact = null;
 
         /// <summary>
         /// This is the constructor for the dialog. This will display the
@@ -84,7 +84,7 @@ namespace DalviDor.Dialogs
             DialogResult = false;
         }
 
-        public act.web.api.contracts.Contact TheContact
+        public Act.Outlook.WebAPI.Contracts.Contact TheContact
         {
             get { return theContact; }
         }
@@ -98,7 +98,7 @@ namespace DalviDor.Dialogs
         {
             // Empty text boxes give empty strings, not null. Line3 is always empty because the
             // form has no third address line, and IsPrivate keeps the checkbox's nullable value.
-            theContact = new act.web.api.contracts.Contact()
+            theContact = new Act.Outlook.WebAPI.Contracts.Contact()
             {
                 FullName = txtContact.Text,
                 Company = txtCompany.Text,
@@ -109,7 +109,7 @@ namespace DalviDor.Dialogs
                 FaxPhone = txtFax.Text,
                 EmailAddress = txtEmail.Text,
                 Website = txtWebSite.Text,
-                BusinessAddress = new act.web.api.contracts.Address()
+                BusinessAddress = new Act.Outlook.WebAPI.Contracts.Address()
                 {
                     Line1 = txtAddress1.Text,
                     Line2 = txtAddress2.Text,

@@ -250,11 +250,11 @@ namespace DalviDor.Services
                 var optn = HistoryRecordingOptions.AppointmentEditCreateOptions;
 
                 // Returns before any contact lookup or dialog, so nothing is posted.
-                if (optn == HistoryRecordingOptions.AppointmentEditCreateOption.DoNothing)
+                if (optn == HistoryRecordingOptions.AppointmentEditCreateOption.None)
                     return true;
 
                 // Blocks on the async lookup with .Result because this method is synchronous.
-                List<Act.Outlook.WebAPI.Contracts.Contact> contacts = ServiceContainer.Current.Get<IContactService>().GetContactsFromEmail(emailaddresses).Result;
+                List<Act.Outlook.WebAPI.Contracts.Contact> contacts = ServiceContainer.Current.Get<IContactService>().GetContactsFromEmail(emailaddresses, ServiceContainer.Current.Get<IContactService>().EmailFields().Result).Result;
                 _logSupport.LogDebug("CreateActivity_Click * Creating an Activity");
 
                 var activityOccurrence = new Act.Outlook.WebAPI.Contracts.ActivityOccurrence
@@ -264,7 +264,7 @@ namespace DalviDor.Services
                     IsCleared = false,
                 };
 
-                var dlg = new Dialogs.CreateActivity(ActivityTypes, subject, details, contacts, meeting);
+                var dlg = new Dialogs.CreateActivity(ActivityTypes, subject, details, contacts.Select(c => Tuple.Create(c.FullName, c.Id)).ToList());
 
                 // In edit mode every activity field comes from the dialog. A cancel returns true
                 // without posting, and an empty contact list is not checked here.

@@ -43,7 +43,7 @@ public class UserService : IUserService
         }
 
         // Uses the same registry value as the sign-on bundle's User.
-        var currentUserName = Act.Outlook.WebAPI.Utilities.HKCUSOFTWARE_KeyValue(@"ACT\APFWOutlookAddressBooks\1", "user");
+        var currentUserName = Utilities.HKCUSOFTWARE_KeyValue(@"ACT\APFWOutlookAddressBooks\1", "user");
         // Case-insensitive match; CurrentUserInfo becomes null when no user matches, including
         // after a failed load with an empty list.
         CurrentUserInfo = UserInfos.Find(ui => String.Equals(ui.Username, currentUserName, StringComparison.CurrentCultureIgnoreCase));

@@ -1,0 +1,7 @@
+namespace DalviDor.Services;
+
+public interface INotificationService
+{
+    void ShowNotification(string title, string message);
+    void ShowUnableToConnectNotification();
+}
