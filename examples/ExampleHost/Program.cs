@@ -38,6 +38,8 @@ namespace ExampleHost
             Console.WriteLine(addIn.RibbonXml);
 
             addIn.Started.Wait();
+            foreach (System.Windows.Forms.Form window in System.Windows.Forms.Application.OpenForms)
+                Console.WriteLine($"Window: {window.Text}");
             // Shutting down drains the address book's queue, so every change has reached the folder.
             addIn.Unload();
 
