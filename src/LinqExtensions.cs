@@ -20,9 +20,7 @@ namespace DalviDor
 
       public static IEnumerable<TSource> Contains<TSource, VSource>(this IEnumerable<TSource> first, IEnumerable<VSource> second, Func<TSource, VSource, bool> comparer)
       {
-         return first.Where(x => second.FirstOrDefault
-            (y => comparer(x, y)) != null
-         );
+         return first.Where(x => second.Any(y => comparer(x, y)));
       }
 
       public static IEnumerable<TSource> Intersect<TSource, VSource>(this IEnumerable<TSource> first, IEnumerable<VSource> second, Func<TSource, VSource, bool> comparer)

@@ -126,6 +126,9 @@ namespace WebApiServer
                     return Ok(item, out body);
                 case "POST":
                     var posted = ReadBody(request);
+                    // An activity must name one of the activity types.
+                    if (name.Equals("activities", StringComparison.OrdinalIgnoreCase) && !_store["activitytypes"].Any(t => (string)t["Id"] == (string)posted["ActivityTypeId"]))
+                        return 400;
                     posted["Id"] = Guid.NewGuid().ToString();
                     if (name.Equals("contacts", StringComparison.OrdinalIgnoreCase))
                         posted["Created"] = DateTimeOffset.Now;

@@ -1,0 +1,100 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Act.Outlook.WebAPI;
+using DalviDor.Services;
+using Xunit;
+using Outlook = Microsoft.Office.Interop.Outlook;
+
+namespace DalviDor.Tests
+{
+    [Collection("AddIn")]
+    public class AddressBookTests
+    {
+        private readonly AddressBookManager _manager = Globals.ThisAddIn.addressBookManager;
+
+        public AddressBookTests(AddInFixture fixture) { }
+
+        private string[] Folder() => _manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>()
+            .Select(c => $"{c.CustomerID} {c.FullName} {c.CompanyName} {c.Email1Address}").OrderBy(s => s).ToArray();
+
+        private static Outlook.Folder ContactsOf(Outlook.Application outlook) =>
+            (Outlook.Folder)outlook.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderContacts);
+
+        [Fact]
+        public async Task ReconcileAddressBook_adds_edits_and_deletes_items_until_the_folder_matches()
+        {
+            var entries = new[]
+            {
+                new AddressBookEntry(null, "c-1", false, "Anna Berg-Lund", "Northwind Traders", "anna.berg@northwind.example"),
+                new AddressBookEntry(null, "c-5", true, "Chris Ford", "", "chris.ford@crm.example"),
+                new AddressBookEntry(null, "x-1", false, "Xia Young", "Contoso", "xia@contoso.example")
+            };
+            var expected = entries.Select(e => $"{e.id} {e.fullName} {e.company} {e.emailAddress}").OrderBy(s => s).ToArray();
+
+            Assert.True(await _manager.ReconcileAddressBook(entries));
+
+            Assert.Equal(expected, AddInFixture.WaitFor(Folder, f => f.SequenceEqual(expected)));
+        }
+
+        [Fact]
+        public void AddContactItemFromAddressBookEntry_adds_one_item_and_ClearAddressBook_empties_the_folder()
+        {
+            var count = _manager.AddressBookFolder.Items.Count;
+            _manager.AddContactItemFromAddressBookEntry(new AddressBookEntry(null, "y-1", false, "Yuri Zane", "Tailspin", "yuri@tailspin.example"));
+
+            Assert.Equal(count + 1, _manager.AddressBookFolder.Items.Count);
+            Assert.Contains("y-1 Yuri Zane Tailspin yuri@tailspin.example", Folder());
+
+            _manager.ClearAddressBook();
+            Assert.Equal(0, _manager.AddressBookFolder.Items.Count);
+        }
+
+        [Fact]
+        public void A_folder_not_shown_under_the_address_book_name_is_not_reused()
+        {
+            AddInFixture.WithOutlook(outlook =>
+            {
+                var plain = (Outlook.Folder)ContactsOf(outlook).Folders.Add("Act! Address Book", null);
+
+                var folder = new AddressBookManager(TaskScheduler.Default).AddressBookFolder;
+
+                Assert.NotSame(plain, folder);
+                Assert.Equal("Act! Address Book", folder.AddressBookName);
+                Assert.True(folder.ShowAsOutlookAB);
+                Assert.Equal(2, ContactsOf(outlook).Folders.Count);
+            });
+        }
+
+        [Fact]
+        public void DoCleanup_deletes_the_old_address_book_folder_and_does_nothing_without_one()
+        {
+            AddInFixture.WithOutlook(outlook =>
+            {
+                var folders = ContactsOf(outlook).Folders;
+                folders.Add("Act! Address Book (2019)", null);
+                folders.Add("Personal", null);
+                var cleanup = new OldAddressBookCleanupModule(ServiceContainer.Current.Get<ILogSupport>());
+
+                cleanup.DoCleanup();
+                Assert.Equal(new[] { "Personal" }, folders.Cast<Outlook.Folder>().Select(f => f.Name));
+
+                cleanup.DoCleanup();
+                Assert.Equal(new[] { "Personal" }, folders.Cast<Outlook.Folder>().Select(f => f.Name));
+            });
+        }
+
+        [Fact]
+        public void Explorer_and_inspector_refreshes_reach_the_ribbon_and_closed_windows_are_dropped()
+        {
+            var ribbonUI = Globals.ThisAddIn.RibbonUI;
+            Globals.ThisAddIn.explorers.Single().RaiseInvalidateControl("explorerButton");
+
+            var inspector = Globals.ThisAddIn.Application.Inspectors.Add(new object());
+            Globals.ThisAddIn.inspectors.Single().RaiseInvalidateControl("inspectorButton");
+
+            Assert.Equal(new[] { "explorerButton", "inspectorButton" }, ribbonUI.Invalidated);
+            inspector.Close(Outlook.OlInspectorClose.olDiscard);
+            Assert.Empty(Globals.ThisAddIn.inspectors);
+        }
+    }
+}
