@@ -20,20 +20,28 @@ namespace DalviDor.Tests
         private static Outlook.Folder ContactsOf(Outlook.Application outlook) =>
             (Outlook.Folder)outlook.Session.GetDefaultFolder(Outlook.OlDefaultFolders.olFolderContacts);
 
+        private static string[] Lines(params AddressBookEntry[] entries) =>
+            entries.Select(e => $"{e.id} {e.fullName} {e.company} {e.emailAddress}").OrderBy(s => s).ToArray();
+
         [Fact]
-        public async Task ReconcileAddressBook_adds_edits_and_deletes_items_until_the_folder_matches()
+        public void ReconcileAddressBook_adds_edits_and_deletes_items_until_the_folder_matches()
         {
-            var entries = new[]
+            AddInFixture.WithOutlook(outlook =>
             {
-                new AddressBookEntry(null, "c-1", false, "Anna Berg-Lund", "Northwind Traders", "anna.berg@northwind.example"),
-                new AddressBookEntry(null, "c-5", true, "Chris Ford", "", "chris.ford@crm.example"),
-                new AddressBookEntry(null, "x-1", false, "Xia Young", "Contoso", "xia@contoso.example")
-            };
-            var expected = entries.Select(e => $"{e.id} {e.fullName} {e.company} {e.emailAddress}").OrderBy(s => s).ToArray();
+                var manager = new AddressBookManager(TaskScheduler.Default);
+                string[] Folder() => manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>()
+                    .Select(c => $"{c.CustomerID} {c.FullName} {c.CompanyName} {c.Email1Address}").OrderBy(s => s).ToArray();
+                var anna = new AddressBookEntry(null, "c-1", false, "Anna Berg", "Northwind Traders", "anna.berg@northwind.example");
+                var ben = new AddressBookEntry(null, "c-2", false, "Ben Cole", "Northwind Traders", "ben.cole@northwind.example");
+                var annaEdited = new AddressBookEntry(null, "c-1", false, "Anna Berg-Lund", "Contoso", "anna.berg@contoso.example");
+                var xia = new AddressBookEntry(null, "x-1", false, "Xia Young", "Contoso", "xia@contoso.example");
 
-            Assert.True(await _manager.ReconcileAddressBook(entries));
+                Assert.True(manager.ReconcileAddressBook(new[] { anna, ben }).Result);
+                Assert.Equal(Lines(anna, ben), AddInFixture.WaitFor(Folder, f => f.SequenceEqual(Lines(anna, ben))));
 
-            Assert.Equal(expected, AddInFixture.WaitFor(Folder, f => f.SequenceEqual(expected)));
+                Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
+                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(Folder, f => f.SequenceEqual(Lines(annaEdited, xia))));
+            });
         }
 
         [Fact]

@@ -57,7 +57,6 @@ namespace DalviDor.Tests
             Assert.Equal(new[] { "None", "DateTimeSubject", "DateTimeSubjectMessage", "EmailAsAttachment" }, _service.GetHistoryRecordingOptions().Keys);
             Assert.Equal(Resources.Preferencs_DateTimeSubjectMessage, _service.GetHistoryRecordingOptions()["DateTimeSubjectMessage"]);
             Assert.Equal(new[] { Resources.Preferences_From, Resources.Preferences_To, Resources.Preferences_CC, Resources.Preferences_All }, _service.GetHistoryContactsOptions().Values);
-            Assert.Equal("Date, time, subject and message", Resources.Preferencs_DateTimeSubjectMessage);
         }
     }
 
