@@ -188,7 +188,7 @@ namespace DalviDor
       {
          get
          {
-            return AsAppointmentEditCreateOption(AAAPPOINTMENTEDITCREATE);
+            return AsEnumOption(AAAPPOINTMENTEDITCREATE, AppointmentEditCreateOption.Invalid, "AsAppointmentEditCreateOption");
          }
       }
 
@@ -349,52 +349,30 @@ namespace DalviDor
 
       private static HistoryContactsOption AsHistoryContactsOption(string optionKey)
       {
-         _log.WriteDebug(LOG_SOURCE, $"AsHistoryContactsOption * {optionKey}");
-
-         HistoryContactsOption option = HistoryContactsOption.Invalid;
-
-
-         try
-         {
-            if (Globals.ThisAddIn.addinAPIHelper.Preferences.ContainsKey(optionKey))
-            {
-               // Parsing ignores case. A value that does not parse resets option to From (0); a
-               // missing key leaves Invalid.
-               Enum.TryParse<HistoryContactsOption>(Globals.ThisAddIn.addinAPIHelper.Preferences[optionKey].Value.ToString(), true, out option);
-            }
-
-            _log.WriteDebug(LOG_SOURCE, $"AsHistoryContactsOption * result {option.ToString()}");
-         }
-         catch (Exception e)
-         {
-            _log.WriteDebug(LOG_SOURCE, $"AsHistoryContactsOption * failed {e.Message}");
-         }
-
-         return option;
+         return AsEnumOption(optionKey, HistoryContactsOption.Invalid, "AsHistoryContactsOption");
       }
 
       /// <summary>
-      /// Read like the contacts option: a missing key leaves Invalid, and the value parses
-      /// ignoring case.
+      /// Reads an enum option; method names the reader in the log.
       /// </summary>
-      private static AppointmentEditCreateOption AsAppointmentEditCreateOption(string optionKey)
+      private static TOption AsEnumOption<TOption>(string optionKey, TOption option, string method) where TOption : struct
       {
-         _log.WriteDebug(LOG_SOURCE, $"AsAppointmentEditCreateOption * {optionKey}");
-
-         AppointmentEditCreateOption option = AppointmentEditCreateOption.Invalid;
+         _log.WriteDebug(LOG_SOURCE, $"{method} * {optionKey}");
 
          try
          {
             if (Globals.ThisAddIn.addinAPIHelper.Preferences.ContainsKey(optionKey))
             {
-               Enum.TryParse<AppointmentEditCreateOption>(Globals.ThisAddIn.addinAPIHelper.Preferences[optionKey].Value.ToString(), true, out option);
+               // Parsing ignores case. A value that does not parse resets option to the enum's 0
+               // value (From, None); a missing key leaves Invalid.
+               Enum.TryParse<TOption>(Globals.ThisAddIn.addinAPIHelper.Preferences[optionKey].Value.ToString(), true, out option);
             }
 
-            _log.WriteDebug(LOG_SOURCE, $"AsAppointmentEditCreateOption * result {option.ToString()}");
+            _log.WriteDebug(LOG_SOURCE, $"{method} * result {option.ToString()}");
          }
          catch (Exception e)
          {
-            _log.WriteDebug(LOG_SOURCE, $"AsAppointmentEditCreateOption * failed {e.Message}");
+            _log.WriteDebug(LOG_SOURCE, $"{method} * failed {e.Message}");
          }
 
          return option;
