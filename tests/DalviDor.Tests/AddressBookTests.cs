@@ -14,7 +14,7 @@ namespace DalviDor.Tests
 
         public AddressBookTests(AddInFixture fixture) { }
 
-        private string[] Folder() => _manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>()
+        private static string[] Folder(AddressBookManager manager) => manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>()
             .Select(c => $"{c.CustomerID} {c.FullName} {c.CompanyName} {c.Email1Address}").OrderBy(s => s).ToArray();
 
         private static Outlook.Folder ContactsOf(Outlook.Application outlook) =>
@@ -29,18 +29,16 @@ namespace DalviDor.Tests
             AddInFixture.WithOutlook(outlook =>
             {
                 var manager = new AddressBookManager(TaskScheduler.Default);
-                string[] Folder() => manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>()
-                    .Select(c => $"{c.CustomerID} {c.FullName} {c.CompanyName} {c.Email1Address}").OrderBy(s => s).ToArray();
                 var anna = new AddressBookEntry(null, "c-1", false, "Anna Berg", "Northwind Traders", "anna.berg@northwind.example");
                 var ben = new AddressBookEntry(null, "c-2", false, "Ben Cole", "Northwind Traders", "ben.cole@northwind.example");
                 var annaEdited = new AddressBookEntry(null, "c-1", false, "Anna Berg-Lund", "Contoso", "anna.berg@contoso.example");
                 var xia = new AddressBookEntry(null, "x-1", false, "Xia Young", "Contoso", "xia@contoso.example");
 
                 Assert.True(manager.ReconcileAddressBook(new[] { anna, ben }).Result);
-                Assert.Equal(Lines(anna, ben), AddInFixture.WaitFor(Folder, f => f.SequenceEqual(Lines(anna, ben))));
+                Assert.Equal(Lines(anna, ben), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(anna, ben))));
 
                 Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
-                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(Folder, f => f.SequenceEqual(Lines(annaEdited, xia))));
+                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
             });
         }
 
@@ -51,7 +49,7 @@ namespace DalviDor.Tests
             _manager.AddContactItemFromAddressBookEntry(new AddressBookEntry(null, "y-1", false, "Yuri Zane", "Tailspin", "yuri@tailspin.example"));
 
             Assert.Equal(count + 1, _manager.AddressBookFolder.Items.Count);
-            Assert.Contains("y-1 Yuri Zane Tailspin yuri@tailspin.example", Folder());
+            Assert.Contains("y-1 Yuri Zane Tailspin yuri@tailspin.example", Folder(_manager));
 
             _manager.ClearAddressBook();
             Assert.Equal(0, _manager.AddressBookFolder.Items.Count);
