@@ -74,7 +74,7 @@ namespace Microsoft.Office.Tools.Outlook
             Startup?.Invoke(this, EventArgs.Empty);
 
             var ribbon = CreateRibbonExtensibilityObject();
-            RibbonXml = ribbon?.GetCustomUI("Microsoft.Ol.Explorer");
+            RibbonXml = ribbon?.GetCustomUI("Microsoft.Outlook.Explorer");
             if (RibbonXml == null)
                 return;
             var onLoad = (string)XDocument.Parse(RibbonXml).Root.Attribute("onLoad");
