@@ -161,6 +161,9 @@ namespace DalviDor
 
          Microsoft.Office.Interop.Outlook.Items items = null;
 
+         // Reset on every run, so a run that fails after a successful one reports failure.
+         _isValid = false;
+
          try
          {
 
@@ -172,8 +175,8 @@ namespace DalviDor
 
             startingItems = items.Count;
 
-            // Fills AddressBook from the current folder contents before the comparison; entries
-            // already in the list from a previous run are kept.
+            // Fills AddressBook afresh from the current folder contents before the comparison, so
+            // items removed or changed in Outlook since a previous run are seen as they are now.
             CacheOutlookAddressBook(items.OfType<ContactItem>());
 
             AddressBookEntryCompareById comparer = new AddressBookEntryCompareById();
@@ -279,6 +282,8 @@ namespace DalviDor
 
       private void CacheOutlookAddressBook(IEnumerable<ContactItem> contactItems)
       {
+         AddressBook.Clear();
+
          try
          {
             // ToList takes a snapshot of the COM collection first; an exception partway through
@@ -451,6 +456,9 @@ namespace DalviDor
          {
             (items[ctr] as ContactItem)?.Delete();
          }
+
+         // The cache follows the folder, which is now empty.
+         AddressBook.Clear();
       }
 
    }

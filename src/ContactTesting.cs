@@ -37,10 +37,10 @@ namespace DalviDor
                     Select(l =>
                     {
                         _logger.LogDebug($"{nameof(LoadTestContacts)} (l = {l})");
-                        // RemoveEmptyEntries drops empty fields, so "A,,B" yields two fields and
-                        // f[2] throws. The catch below then stops the remaining lines, but
-                        // contacts already posted stay.
-                        var f = l.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        // Empty fields are kept, so "A,,B" leaves the last name empty. A line with
+                        // fewer than three fields throws; the catch below then stops the
+                        // remaining lines, but contacts already posted stay.
+                        var f = l.Split(new[] { ',' }, StringSplitOptions.None);
 
                         return new Act.Outlook.WebAPI.Contracts.Contact
                         {
@@ -189,9 +189,9 @@ namespace DalviDor
                     Select(l =>
                     {
                         _logger.LogDebug($"{nameof(EditTestContacts)} (l = {l})");
-                        // Expects "Id,First,Last,Company,Email". Because empty fields are dropped,
-                        // a blank company shifts the email into Company and f[4] throws.
-                        var f = l.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        // Expects "Id,First,Last,Company,Email". Empty fields are kept, so a blank
+                        // company stays blank and the email stays in place.
+                        var f = l.Split(new[] { ',' }, StringSplitOptions.None);
 
                         return new Act.Outlook.WebAPI.Contracts.Contact
                         {

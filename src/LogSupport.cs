@@ -27,7 +27,7 @@ namespace DalviDor
             }
             else if (exception is System.Runtime.InteropServices.COMException comException)
             {
-                _log.WriteDebug("HistoryRecordingOptions", $"OutlookApplication_NewMailEx * COMException: {comException.ErrorCode} {comException.Message}");
+                _log.WriteDebug("HistoryRecordingOptions", $"{method} * COMException: {comException.ErrorCode} {comException.Message}");
             }
 
             // A cancelled task gets this extra line and then still falls through to the generic

@@ -42,9 +42,9 @@ namespace DalviDor
                     Directory.CreateDirectory(dir);
                 }
                 // The name has one-second resolution. Two loggers created in the same second
-                // append to the same file.
+                // append to the same file, so it is opened shared for writing.
                 string fileName = Path.Combine(dir, DateTime.Now.ToString("yyyyMMddHHmmss") + ".log");
-                logStream = File.AppendText(fileName);
+                logStream = new StreamWriter(new FileStream(fileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite));
             }
         }
 
@@ -58,7 +58,9 @@ namespace DalviDor
                 string line = $"{DateTime.Now.ToString("O")}, {source} * {text}, ManagedThreadId: {Thread.CurrentThread.ManagedThreadId} [0x{GetCurrentWin32ThreadId().ToString("x4")}], IsThreadPoolThread: {Thread.CurrentThread.IsThreadPoolThread}, IsBackground: {Thread.CurrentThread.IsBackground}, ApartmentState: {Thread.CurrentThread.ApartmentState}";
 
                 // The stream is never closed or synchronized, so calls from several threads at
-                // once can interleave or throw.
+                // once can interleave or throw. Each line goes to the current end of the file, after
+                // what another logger on the same file has written.
+                logStream.BaseStream.Seek(0, SeekOrigin.End);
                 logStream.WriteLine(line);
                 logStream.Flush();
             }

@@ -124,7 +124,10 @@ namespace DalviDor
 
                         // SetValue needs regKey to have been opened writable, which both paths
                         // above do.
-                        regKey.SetValue(key, value, Win32.RegistryValueKind.String);
+                        using (regKey)
+                        {
+                            regKey.SetValue(key, value, Win32.RegistryValueKind.String);
+                        }
                     }
                 }
                 _log.WriteDebug(LOG_SOURCE, $"<<HKCUSOFTWARE_SetKeyValue * value {value_ret}");

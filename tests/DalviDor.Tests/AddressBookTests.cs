@@ -24,7 +24,7 @@ namespace DalviDor.Tests
             entries.Select(e => $"{e.id} {e.fullName} {e.company} {e.emailAddress}").OrderBy(s => s).ToArray();
 
         [Fact]
-        public void ReconcileAddressBook_adds_edits_and_deletes_items_until_the_folder_matches()
+        public void ReconcileAddressBook_adds_edits_and_deletes_items_until_the_folder_matches_on_every_run()
         {
             AddInFixture.WithOutlook(outlook =>
             {
@@ -39,6 +39,22 @@ namespace DalviDor.Tests
 
                 Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
                 Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
+
+                // Changes made in Outlook since the last run are put right by the next one.
+                var items = manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>().ToList();
+                items.Single(c => c.CustomerID == "x-1").Delete();
+                items.Single(c => c.CustomerID == "c-1").FullName = "Changed in Outlook";
+                Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
+                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
+
+                manager.ClearAddressBook();
+                Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
+                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
+
+                // A run that fails after a successful one reports the failure.
+                Globals.ThisAddIn.outlookApplicationWrapper = new OutlookApplication(null);
+                manager.addressBookFolder = null;
+                Assert.False(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
             });
         }
 

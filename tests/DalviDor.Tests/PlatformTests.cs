@@ -20,16 +20,6 @@ namespace DalviDor.Tests
 
         public PlatformTests(AddInFixture fixture) { }
 
-        /// <summary>Two loggers made in the same second open the same file; the second waits for the next second.</summary>
-        private static T Make<T>(Func<T> make)
-        {
-            for (int i = 0; ; i++)
-            {
-                try { return make(); }
-                catch (IOException) when (i < 10) { Thread.Sleep(250); }
-            }
-        }
-
         private static string[] LogLines(string text) => Directory.GetFiles(LogDir, "*.log").SelectMany(path =>
         {
             using (var reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
@@ -51,11 +41,21 @@ namespace DalviDor.Tests
         }
 
         [Fact]
-        public void Logger_writes_one_line_per_call_into_a_file_named_by_the_time_unless_DebugLog_is_not_true()
+        public void Loggers_made_in_the_same_second_write_their_lines_into_one_file_named_by_the_time_unless_DebugLog_is_not_true()
         {
-            var text = Guid.NewGuid().ToString();
-            Make(() => new Logger()).WriteDebug("Probe", text);
-            Assert.Matches(@"^\d{14}\.log \S+, Probe \* " + text + ", ManagedThreadId", LogLines(text).Single());
+            var texts = new[] { Guid.NewGuid().ToString(), Guid.NewGuid().ToString(), Guid.NewGuid().ToString() };
+            while (DateTime.Now.Millisecond > 500)
+                Thread.Sleep(10);
+            var first = new Logger();
+            var second = new Logger();
+            first.WriteDebug("Probe", texts[0]);
+            second.WriteDebug("Probe", texts[1]);
+            first.WriteDebug("Probe", texts[2]);
+
+            var lines = texts.Select(text => LogLines(text).Single()).ToArray();
+            for (int i = 0; i < 3; i++)
+                Assert.Matches(@"^\d{14}\.log \S+, Probe \* " + texts[i] + ", ManagedThreadId", lines[i]);
+            Assert.Single(lines.Select(l => l.Substring(0, 18)).Distinct());
 
             var quiet = Guid.NewGuid().ToString();
             WriteInDomainWithDebugLog("False", quiet);
@@ -65,7 +65,7 @@ namespace DalviDor.Tests
         [Fact]
         public void LogSupport_writes_the_WebApiException_and_TaskCanceledException_forms()
         {
-            var log = Make(() => new LogSupport());
+            var log = new LogSupport();
             var id = Guid.NewGuid().ToString("N");
 
             log.LogError(new WebApiException(HttpStatusCode.NotFound, "gone"), "Web" + id);
