@@ -131,7 +131,7 @@ namespace DalviDor.Services
                         // The saved message file must still exist at MSGFileName when this runs;
                         // if it does not, the exception is logged and the history Id from above is
                         // still returned.
-                        var stream = new System.IO.FileStream(mailItemData.MSGFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+                        using var stream = new System.IO.FileStream(mailItemData.MSGFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                         var fileParameter = new Act.Outlook.WebAPI.Contracts.FileParameter(stream, mailItemData.MSGFileName, "application/x-www-form-urlencoded");
 
                         _ = await _attachmentsClient.HistoryPostAsync(historyId, fileParameter).ConfigureAwait(false);

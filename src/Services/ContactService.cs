@@ -63,7 +63,7 @@ namespace DalviDor.Services
                         // This is an iterator, so nothing here runs until the caller starts
                         // enumerating. The request is sent on the first MoveNext, not when the
                         // method is called.
-                        HttpClient client = new HttpClient();
+                        using HttpClient client = new HttpClient();
                         dynamic bundle = Crypto.GetAuthBundle();
                         if (bundle != null)
                         {
@@ -75,7 +75,7 @@ namespace DalviDor.Services
                         // added, so the request then goes out without the bearer token or database
                         // and server headers.
                         var querystring = $"{bundle.WebAPIUrl}/api/companies/{companyId}/contacts";
-                        var response = client.GetAsync(querystring).Result;
+                        using var response = client.GetAsync(querystring).Result;
 
                         // A non-success status or a missing body yields an empty sequence, not
                         // null and not an exception.
@@ -129,7 +129,7 @@ namespace DalviDor.Services
                         // Like LoadSelectedCompanyContacts, this is deferred. The request runs on
                         // first enumeration, and an empty sequence means a non-success status or
                         // no body.
-                        HttpClient client = new HttpClient();
+                        using HttpClient client = new HttpClient();
                         dynamic bundle = Crypto.GetAuthBundle();
                         if (bundle != null)
                         {
@@ -138,7 +138,7 @@ namespace DalviDor.Services
                                 client.DefaultRequestHeaders.Add("Act-Server-Name", bundle.Host);
                         }
                         var querystring = $"{bundle.WebAPIUrl}/api/groups/{groupId}/contacts";
-                        var response = client.GetAsync(querystring).Result;
+                        using var response = client.GetAsync(querystring).Result;
 
                         if (response.IsSuccessStatusCode)
                         {

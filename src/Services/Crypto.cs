@@ -23,7 +23,7 @@ internal static class Crypto
         // When the key is absent this object comes back with no members at all, so callers reading
         // User or Password get a runtime binder error.
         dynamic signOnNode = new ExpandoObject();
-        var withBlock = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\ACT\APFWOutlookAddressBooks\1");
+        using var withBlock = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\ACT\APFWOutlookAddressBooks\1");
         if (withBlock is null)
             return signOnNode;
 

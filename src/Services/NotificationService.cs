@@ -42,7 +42,8 @@ public class NotificationService : INotificationService
     }
 
     /// <summary>
-    /// Each call replaces the field, so only the most recent failure window is cleared when closed.
+    /// Each call replaces the field with the newest failure window; each window is released when it
+    /// closes.
     /// </summary>
     public void ShowUnableToConnectNotification()
     {
@@ -52,12 +53,15 @@ public class NotificationService : INotificationService
     }
 
     /// <summary>
-    /// Unhooks, disposes and clears the field so the window can be garbage collected.
+    /// Unhooks and disposes the window that closed, and clears the field when it holds that window,
+    /// so the window can be garbage collected.
     /// </summary>
     private void _unableToShow_Closed(object sender, System.EventArgs e)
     {
-        _unableToShow.Closed -= _unableToShow_Closed;
-        _unableToShow.Dispose();
-        _unableToShow = null;
+        var form = (FailedToConnectMessageForm)sender;
+        form.Closed -= _unableToShow_Closed;
+        form.Dispose();
+        if (_unableToShow == form)
+            _unableToShow = null;
     }
 }

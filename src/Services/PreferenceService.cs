@@ -176,57 +176,76 @@ public class PreferenceService : IPreferenceService
             foreach (var chgPreference in setPreferences)
             {
                 var preference = new Preference();
-                // A key found in the cache means the preference already exists on the server, so
-                // it is updated by its Id.
-                if (Preferences.TryGetValue(chgPreference.Key, out preference))
+                // The cached preference of an update and its value before it, put back when the
+                // update fails.
+                Preference cached = null;
+                string cachedValue = null;
+                try
                 {
-                    // preference already exists so we're doing an UPDATE
-                     preference.Value = chgPreference.Value;
-                    _logSupport.LogDebug(string.Format("PreferencesPutAsync({0} [{1}])", preference.Name,
-                        preference.Value));
-                     var preferencesResponse = await _apiClient.PreferencesPutAsync(preference.Id, preference)
-                                                            .ConfigureAwait(false);
-                    // Only status 200 counts as success; any other code is recorded as FAILED.
-                    if (preferencesResponse.StatusCode == System.Net.HttpStatusCode.OK)
+                    // A key found in the cache means the preference already exists on the server, so
+                    // it is updated by its Id.
+                    if (Preferences.TryGetValue(chgPreference.Key, out preference))
                     {
-                        _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0} - Id {1}",
-                            preferencesResponse.StatusCode, preferencesResponse.Result.Id));
-                        AddToChangeSummary(ref changeSummary, "EDITED", chgPreference);
-                        // Stored under Name as returned by the API, which may differ from the
-                        // cache key if it was not normalised.
-                        Preferences[preference.Name] = preference;
+                        // preference already exists so we're doing an UPDATE
+                        cached = preference;
+                        cachedValue = preference.Value;
+                         preference.Value = chgPreference.Value;
+                        _logSupport.LogDebug(string.Format("PreferencesPutAsync({0} [{1}])", preference.Name,
+                            preference.Value));
+                         var preferencesResponse = await _apiClient.PreferencesPutAsync(preference.Id, preference)
+                                                                .ConfigureAwait(false);
+                        // Only status 200 counts as success; any other code is recorded as FAILED.
+                        if (preferencesResponse.StatusCode == System.Net.HttpStatusCode.OK)
+                        {
+                            _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0} - Id {1}",
+                                preferencesResponse.StatusCode, preferencesResponse.Result.Id));
+                            AddToChangeSummary(ref changeSummary, "EDITED", chgPreference);
+                            // Stored under Name as returned by the API, which may differ from the
+                            // cache key if it was not normalised.
+                            Preferences[preference.Name] = preference;
+                        }
+                        else
+                        {
+                            _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0}",
+                                preferencesResponse.StatusCode));
+                            preference.Value = cachedValue;
+                            AddToChangeSummary(ref changeSummary, "FAILED", chgPreference);
+                        }
                     }
                     else
                     {
-                        _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0}",
-                            preferencesResponse.StatusCode));
-                        AddToChangeSummary(ref changeSummary, "FAILED", chgPreference);
+                        _logSupport.LogDebug(string.Format("Preference {0} NOT found - adding", chgPreference.Key));
+                        // Preferece not found so we're doing an ADD
+                        preference = new Preference() { Name = chgPreference.Key, Value = chgPreference.Value };
+                        _logSupport.LogDebug(string.Format("PreferencesPostAsync({0}/{1})", preference.Name,
+                            preference.Value));
+                        var preferencePostResponse = await _apiClient.PreferencesPostAsync(preference)
+                                                                      .ConfigureAwait(false);
+                        if (preferencePostResponse.StatusCode == System.Net.HttpStatusCode.OK)
+                        {
+                            _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0} - Id {1}",
+                                preferencePostResponse.StatusCode, preferencePostResponse.Result.Id));
+                            AddToChangeSummary(ref changeSummary, "ADDED", chgPreference);
+                            // Add throws if the key already exists; the catch then sums the pair up
+                            // as FAILED as well.
+                            Preferences.Add(preference.Name, preference);
+                        }
+                        else
+                        {
+                            _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0}",
+                                preferencePostResponse.StatusCode));
+                            AddToChangeSummary(ref changeSummary, "FAILED", chgPreference);
+                        }
                     }
                 }
-                else
+                catch (Exception ex)
                 {
-                    _logSupport.LogDebug(string.Format("Preference {0} NOT found - adding", chgPreference.Key));
-                    // Preferece not found so we're doing an ADD
-                    preference = new Preference() { Name = chgPreference.Key, Value = chgPreference.Value };
-                    _logSupport.LogDebug(string.Format("PreferencesPostAsync({0}/{1})", preference.Name,
-                        preference.Value));
-                    var preferencePostResponse = await _apiClient.PreferencesPostAsync(preference)
-                                                                  .ConfigureAwait(false);
-                    if (preferencePostResponse.StatusCode == System.Net.HttpStatusCode.OK)
-                    {
-                        _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0} - Id {1}",
-                            preferencePostResponse.StatusCode, preferencePostResponse.Result.Id));
-                        AddToChangeSummary(ref changeSummary, "ADDED", chgPreference);
-                        // Add throws if the key already exists; the catch then stops the loop and
-                        // the remaining pairs are missing from the summary.
-                        Preferences.Add(preference.Name, preference);
-                    }
-                    else
-                    {
-                        _logSupport.LogDebug(string.Format("preferencesResponse.StatusCode {0}",
-                            preferencePostResponse.StatusCode));
-                        AddToChangeSummary(ref changeSummary, "FAILED", chgPreference);
-                    }
+                    // A put or post that throws is summed up as FAILED, and the rest of the batch
+                    // still runs.
+                    _logSupport.LogError(ex, "SetPreferences");
+                    if (cached != null)
+                        cached.Value = cachedValue;
+                    AddToChangeSummary(ref changeSummary, "FAILED", chgPreference);
                 }
             }
         }

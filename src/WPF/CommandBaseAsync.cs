@@ -40,11 +40,11 @@ namespace DalviDor.WPF
         /// <returns></returns>
         public bool CanExecute(object parameter)
         {
-            // Unlike CommandBase, a missing predicate disables the command.
+            // As in CommandBase, a missing predicate means the command is always enabled.
             if (CanInvoke != null)
                 return CanInvoke(parameter);
             else
-                return false;
+                return true;
         }
 
         /// <summary>

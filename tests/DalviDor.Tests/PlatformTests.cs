@@ -122,6 +122,13 @@ namespace DalviDor.Tests
         }
 
         [Fact]
+        public void An_async_command_without_a_predicate_is_enabled_and_one_with_a_predicate_asks_it()
+        {
+            Assert.True(new DalviDor.WPF.CommandBaseAsync(null, p => Task.CompletedTask).CanExecute(null));
+            Assert.False(new DalviDor.WPF.CommandBaseAsync(p => p != null, p => Task.CompletedTask).CanExecute(null));
+        }
+
+        [Fact]
         public void LinqExtensions_keep_the_items_matching_none_some_or_exactly_one()
         {
             var first = new[] { "a", "b", "c", "d" };

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Act.Outlook.WebAPI.Contracts;
 using DalviDor.Properties;
 using DalviDor.Services;
 using Xunit;
@@ -47,6 +48,25 @@ namespace DalviDor.Tests
             Assert.Contains(_f.Server.Collection("preferences"), p => (string)p["Name"] == "NEW_SETTING");
 
             await _service.SetPreferences(new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("U-1_EMAIL/ACTEMAIL/HISTORYATTACHCONTACTTYPE", "cc") });
+        }
+
+        [Fact]
+        public async Task A_put_that_fails_keeps_the_cached_value_is_summed_up_as_failed_and_the_batch_goes_on()
+        {
+            _service.Preferences["GONE_ON_SERVER"] = new Preference { Id = "p-gone", Name = "GONE_ON_SERVER", Value = "old" };
+            try
+            {
+                var summary = await _service.SetPreferences(new List<KeyValuePair<string, string>>
+                {
+                    new KeyValuePair<string, string>("GONE_ON_SERVER", "new"),
+                    new KeyValuePair<string, string>("LATER_SETTING", "on")
+                });
+
+                Assert.Equal("GONE_ON_SERVER", summary["FAILED"].Single().Key);
+                Assert.Equal("LATER_SETTING", summary["ADDED"].Single().Key);
+                Assert.Equal("old", _service.Preferences["GONE_ON_SERVER"].Value);
+            }
+            finally { _service.Preferences.Remove("GONE_ON_SERVER"); }
         }
 
         [Fact]
