@@ -236,13 +236,14 @@ namespace DalviDor.Dialogs
             set
             {
                 // Values at or above PageCount clamp to it. With PageCount 5, setting 9 gives 5.
+                // Page 0, and a PageCount of 0 before anything was found, give page 1.
                 if (value == _currentPage) return;
                 if (value == 0)
                     value = 1;
-                else if (value < PageCount)
+                if (value < PageCount)
                     _currentPage = value;
                 else
-                    _currentPage = PageCount;
+                    _currentPage = Math.Max(PageCount, 1);
                 OnPropertyChanged();
             }
         }
@@ -326,6 +327,7 @@ namespace DalviDor.Dialogs
                                     (string.Compare(recipient.Name, item.EmailAddress, StringComparison.OrdinalIgnoreCase) == 0))
                                 {
                                     addfound = true;
+                                    System.Runtime.InteropServices.Marshal.ReleaseComObject(recipient);
                                     break;
                                 }
                                 System.Runtime.InteropServices.Marshal.ReleaseComObject(recipient);

@@ -277,7 +277,7 @@ namespace DalviDor.Dialogs
             _log.WriteDebug(LOG_SOURCE, "ChkPrivate_Unchecked");
         }
 
-        private void BtnNewContact_Click(object sender, RoutedEventArgs e)
+        private async void BtnNewContact_Click(object sender, RoutedEventArgs e)
         {
             _log.WriteDebug(LOG_SOURCE, $">>BtnNewContact_Click * Name {e.RoutedEvent.Name}");
 
@@ -321,6 +321,8 @@ namespace DalviDor.Dialogs
                         }
                     }
                 });
+                // Awaited, so a failure in the work reaches the catches below.
+                await this_task;
             }
             catch (Act.Outlook.WebAPI.Exceptions.WebApiException exp)
             {
@@ -532,7 +534,9 @@ namespace DalviDor.Dialogs
             {
                 var p = lstChooseFrom.SelectedItems[0];
                 var q = p as Tuple<String, String>;
-                chosenlist.Add(q);
+                // A contact already chosen from another view is not listed twice.
+                if (!chosenlist.Contains(q))
+                    chosenlist.Add(q);
                 eyelist.Remove(q);
             }
         }

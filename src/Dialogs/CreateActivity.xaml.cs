@@ -140,7 +140,7 @@ namespace DalviDor.Dialogs
             // date is set one day after the start date. Otherwise both dates are the same.
             if (this.startTimeCombo.SelectedIndex > endTimeCombo.SelectedIndex )
             {
-                this.endDate.SelectedDate = this.startDate.SelectedDate.Value.AddDays(1);
+                this.endDate.SelectedDate = this.startDate.SelectedDate?.AddDays(1);
             }
             else
             {
@@ -163,7 +163,7 @@ namespace DalviDor.Dialogs
                 // Moves the start date back a day when the end time slot is earlier than the start
                 // slot, because the range is then read as crossing midnight. With start 22:00 and
                 // end 01:00, an end date of the 16th gives a start date of the 15th.
-                this.startDate.SelectedDate = this.endDate.SelectedDate.Value.AddDays(-1);
+                this.startDate.SelectedDate = this.endDate.SelectedDate?.AddDays(-1);
             }
             else
             {
@@ -245,9 +245,9 @@ namespace DalviDor.Dialogs
 
                     cboItem.Content = times;
 
-                    // Item names cannot contain spaces or colons, so those characters in the
-                    // localized short time text are replaced with underscores.
-                    cboItem.Name = cbox.Name + "_" + times.Replace(' ', '_').Replace(':', '_');
+                    // Item names allow only letters, digits and underscores, which the localized
+                    // short time text need not keep to, so the name takes the 24-hour digits.
+                    cboItem.Name = cbox.Name + "_" + startTime.ToString("HH_mm");
 
                     cbox.Items.Add(cboItem);
 
@@ -292,10 +292,9 @@ namespace DalviDor.Dialogs
 
                             TimeSpan timeRounded = dt.TimeOfDay;
 
-                            // The date comes from SelectedDate.Value, not from drt, so a cleared
-                            // picker throws here and the catch returns null even though the else
-                            // branch above fell back to today.
-                            dt = this.startDate.SelectedDate.Value.Add(timeRounded);
+                            // The date comes from drt, so a cleared picker gives today at the
+                            // chosen time, as the else branch above falls back to today.
+                            dt = drt.Value.Add(timeRounded);
 
                             drt = dt;
                         }
@@ -351,9 +350,9 @@ namespace DalviDor.Dialogs
 
                             TimeSpan timeRounded = dt.TimeOfDay;
 
-                            // The date comes from SelectedDate.Value, not from drt, so a cleared
-                            // picker throws here and the catch returns null.
-                            dt = this.endDate.SelectedDate.Value.Add(timeRounded);
+                            // The date comes from drt, so a cleared picker gives today at the
+                            // chosen time.
+                            dt = drt.Value.Add(timeRounded);
 
                             drt = dt;
                         }
@@ -387,7 +386,7 @@ namespace DalviDor.Dialogs
                 {
                     this.startDate.SelectedDateChanged -= this.StartDate_SelectedDateChanged;
 
-                    this.startDate.SelectedDate = this.endDate.SelectedDate.Value.AddDays(-1);
+                    this.startDate.SelectedDate = this.endDate.SelectedDate?.AddDays(-1);
 
                     this.startDate.SelectedDateChanged += this.StartDate_SelectedDateChanged;
 
@@ -403,8 +402,8 @@ namespace DalviDor.Dialogs
                 {
                     this.startTimeCombo.SelectionChanged -= this.StartTimeCombo_SelectionChanged;
                     // Keeps the start one hour (two half-hour slots) before the end on the same
-                    // day. An end index of 1 gives -1, which clears the start time selection.
-                    this.startTimeCombo.SelectedIndex = this.endTimeCombo.SelectedIndex - 2;
+                    // day. An end index of 1 gives the first slot, midnight.
+                    this.startTimeCombo.SelectedIndex = Math.Max(this.endTimeCombo.SelectedIndex - 2, 0);
                     this.startTimeCombo.SelectionChanged += this.StartTimeCombo_SelectionChanged;
                 }
          }
@@ -430,9 +429,8 @@ namespace DalviDor.Dialogs
             {
                 this.endDate.SelectedDateChanged -= this.EndDate_SelectedDateChanged;
 
-                // This adds one day to the current end date, not to the start date, so each pass
-                // through this branch moves the end one more day later.
-                this.endDate.SelectedDate = this.endDate.SelectedDate.Value.AddDays(1);
+                // The end goes to the day after the start date, however often this branch runs.
+                this.endDate.SelectedDate = this.startDate.SelectedDate?.AddDays(1);
 
                 this.endDate.SelectedDateChanged += this.EndDate_SelectedDateChanged;
 

@@ -28,11 +28,12 @@ namespace DalviDor.Dialogs
 
             bool useValue = (bool)value;
             string targetValue = parameter.ToString();
-            // Only a checked button yields an enum value; unchecking returns null.
+            // Only a checked button yields an enum value, matched ignoring case as in Convert;
+            // unchecking leaves the source as it is.
             if (useValue)
-                return Enum.Parse(targetType, targetValue);
+                return Enum.Parse(targetType, targetValue, true);
 
-            return null;
+            return Binding.DoNothing;
         }
     }
 }
