@@ -448,7 +448,8 @@ namespace DalviDor
             framework.WriteOutPrefs = false;
 
             // Repeats logon after an invalid-logon answer of Yes and address-book setup. It stops
-            // with null on No, on an empty address-book list, or on any other exception.
+            // with null on No, on an empty address-book list, on a refused logon, or on any other
+            // exception.
             while (!bLoggedOn)
             {
                 IDatabaseInfo dbi = ConfigurationService.Database;
@@ -456,7 +457,11 @@ namespace DalviDor
                 // the loop take effect.
                 try
                 {
-                    GetAttachContactsLogonFramework(parentWindow, framework, dbi);
+                    // A logon refused without an exception ends with null, as the other failures do.
+                    if (!GetAttachContactsLogonFramework(parentWindow, framework, dbi))
+                    {
+                        return null;
+                    }
                     bLoggedOn = true;
                 }
                 // if PAD password or PAD UID is invalid, the InvalidLogonException will be thrown
@@ -585,10 +590,12 @@ namespace DalviDor
                     }
                 }
             }
-            catch
+            catch (Exception err)
             {
+                LogException(err, false);  // Logs exception to error log file
             }
-            // Runs whether or not the dialog threw, since every exception above is swallowed.
+            // Runs whether or not the dialog threw, since every exception above is logged, not
+            // rethrown.
             newContact.Cleanup();
             newContact.Dispose();
             newContact = null;
@@ -916,12 +923,13 @@ namespace DalviDor
 
         #region GetAttachContactsLogonFramework
 
-        private void GetAttachContactsLogonFramework(IWin32Window parentWindow, ActFramework framework, IDatabaseInfo dbi)
+        private bool GetAttachContactsLogonFramework(IWin32Window parentWindow, ActFramework framework, IDatabaseInfo dbi)
         {
             FrameworkHelper helper = new FrameworkHelper(framework);
-            // Passes true so logon exceptions reach the retry loop in GetAttachContacts. The
-            // LoginResult is not used.
+            // Passes true so logon exceptions reach the retry loop in GetAttachContacts. Returns
+            // whether the logon succeeded.
             LoginResult loginResult = FrameworkHelperLogon(parentWindow, helper, dbi, true);
+            return loginResult == LoginResult.LoginSuccessful;
         }
         #endregion
 

@@ -289,9 +289,9 @@ namespace DalviDor
 				}
 				finally
 				{
-					// Releases the IDispatch reference taken above. When the pointer is still
-					// zero, Marshal.Release throws, and that jumps to the outer catch.
-					Marshal.Release( idispItemPtr );
+					// Releases the IDispatch reference taken above, if one was taken.
+					if( idispItemPtr != IntPtr.Zero )
+						Marshal.Release( idispItemPtr );
 				}
 
 				// The packet is written to the temp file and only moved under its .xml name once
@@ -476,9 +476,11 @@ namespace DalviDor
 			
 			MessageReader.GetHeader( msgOOMObject, hStruct );
 
-			// Releasing a zero pointer throws, and here nothing catches it.
-			Marshal.Release( itemPtr );
-			Marshal.Release( nameSpacePtr );
+			// Only pointers that were taken are released.
+			if( itemPtr != IntPtr.Zero )
+				Marshal.Release( itemPtr );
+			if( nameSpacePtr != IntPtr.Zero )
+				Marshal.Release( nameSpacePtr );
 
 			List<AddressStruct> MergedList = new List<AddressStruct>();
 			MergedList.AddRange( hStruct.pBCCAddresses );
@@ -578,7 +580,10 @@ namespace DalviDor
 							DisplayAnnoyingConfirmation( newContactForm.m_framework );
 					}
 				}
-				catch( Exception ) { }
+				catch( Exception se )
+				{
+					LogException( se );
+				}
 			}
 			newContactForm.Cleanup();
 			newContactForm.Dispose();

@@ -161,7 +161,13 @@ namespace DalviDor
                                 if (Progress != null)
                                     Progress(iIndex, null);
                             }
-                            catch (Exception) { }
+                            catch (Exception e)
+                            {
+                                // A record that fails is shown and stops the run, as a failure
+                                // outside the loop does, so the caller does not report success.
+                                MessageBox.Show(e.Message);
+                                HaltWorker();
+                            }
                         }
                     }
                 }

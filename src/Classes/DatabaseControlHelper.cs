@@ -88,7 +88,8 @@ namespace DalviDor.Classes
 				{
 					// Reading with a default of 0 means a missing default value leads into the
 					// fallback search below.
-					object defObject = key.GetValue( "", 0 ); //looks for default value on registry
+					// Without the root key there is no default, and the search below finds no book.
+					object defObject = key?.GetValue( "", 0 ); //looks for default value on registry
 					// The cast to int only succeeds when the default value is a DWORD; a string
 					// value throws here.
 					if( defObject != null && defObject.ToString() != string.Empty && ( int ) defObject != 0 ) //default address book index store on registry are from 1 - 3
@@ -114,7 +115,7 @@ namespace DalviDor.Classes
 					{
 						for( int index = 1; index < 4; index++ )
 						{
-							using( RegistryKey addressBookKey = key.OpenSubKey( index.ToString() ) )
+							using( RegistryKey addressBookKey = key?.OpenSubKey( index.ToString() ) )
 							{
 								if( addressBookKey != null )
 								{

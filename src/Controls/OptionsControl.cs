@@ -18,8 +18,10 @@ namespace DalviDor.Controls
         /// </summary>
         private void historyOptionsBtn_Click(object sender, EventArgs e)
         {
-            Act.Outlook.Service.Desktop.OptionsForm optionsForm = new OptionsForm();
-            optionsForm.ShowDialog(this);
+            using (Act.Outlook.Service.Desktop.OptionsForm optionsForm = new OptionsForm())
+            {
+                optionsForm.ShowDialog(this);
+            }
         }
 
         /// <summary>
@@ -48,8 +50,10 @@ namespace DalviDor.Controls
 
         private void createContactBtn_Click(object sender, EventArgs e)
         {
-            DalviDor.Dialogs.Preferences dlg = new DalviDor.Dialogs.Preferences();
-            dlg.ShowDialog(this);
+            using (DalviDor.Dialogs.Preferences dlg = new DalviDor.Dialogs.Preferences())
+            {
+                dlg.ShowDialog(this);
+            }
         }
     }
 }

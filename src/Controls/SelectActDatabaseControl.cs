@@ -35,8 +35,9 @@ namespace DalviDor.Controls
         void onSelectedIndexChanged(object sender, EventArgs e)
         {
             ComboBox owner = sender as ComboBox;
-            // This assumes a selected item exists. The tooltip shows that item's UserName.
-            SetToolTip(((IDatabaseInfo)owner.SelectedItem).UserName);
+            // The tooltip shows the selected item's UserName; a cleared selection keeps it as it was.
+            if (owner.SelectedItem != null)
+                SetToolTip(((IDatabaseInfo)owner.SelectedItem).UserName);
             if (SelectedIndexChanged != null)
             {
                 SelectedIndexChanged(sender, e);
@@ -110,6 +111,8 @@ namespace DalviDor.Controls
 
         private void CreateDisplayControl()
         {
+            // The control being replaced is released.
+            displayControl?.Dispose();
             int count = items.Count;
             if (count.Equals(0))
             {

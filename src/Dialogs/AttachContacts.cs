@@ -265,7 +265,7 @@ namespace DalviDor.Dialogs
 
                 this.framework.Contacts.ContactNameParser.Parse(sCompanyName);                                        
                 string sFirstName = this.framework.Contacts.ContactNameParser[Act.Framework.Contacts.ContactNameParser.NamePartType.FirstName];
-                string sLastname = this.framework.Contacts.ContactNameParser[Act.Framework.Contacts.ContactNameParser.NamePartType.CompanyName];
+                string sLastname = this.framework.Contacts.ContactNameParser[Act.Framework.Contacts.ContactNameParser.NamePartType.LastName];
 
                 // With neither an address nor a parsed first name there is nothing to match on, so
                 // this returns -1 without searching.
@@ -1067,7 +1067,7 @@ namespace DalviDor.Dialogs
 			try
 			{
 				this.Cursor = Cursors.WaitCursor;
-				ContactList contacts = groupList[this.groupComboBox.SelectedIndex].GetContacts(sortCriteria);
+				ContactList contacts = ((Group)this.groupComboBox.SelectedItem).GetContacts(sortCriteria);
 				this.InitContactFieldDescriptors(contacts.FieldDescriptors);
 				this.listFromGrid.DataSource = contacts;
                 // The width is set before SetGridColumns lays out the columns.
@@ -1103,7 +1103,7 @@ namespace DalviDor.Dialogs
 			try
 			{
 				this.Cursor = Cursors.WaitCursor;
-				ContactList contacts = companyList[this.companyComboBox.SelectedIndex].GetContacts(sortCriteria);
+				ContactList contacts = ((Company)this.companyComboBox.SelectedItem).GetContacts(sortCriteria);
 				this.InitContactFieldDescriptors(contacts.FieldDescriptors);
 				this.listFromGrid.DataSource = contacts;
                 listFromGrid.Cols[0].Width = CONTACT_FULLNAME_COL_SIZE;

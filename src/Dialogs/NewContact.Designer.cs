@@ -221,7 +221,7 @@ namespace DalviDor.Dialogs
             // 
             resources.ApplyResources(tableLayoutPanel3, "tableLayoutPanel3");
             tableLayoutPanel3.Controls.Add(lblCountry, 0, 5);
-            tableLayoutPanel3.Controls.Add(txtCountry, 0, 5);
+            tableLayoutPanel3.Controls.Add(txtCountry, 1, 5);
             tableLayoutPanel3.Controls.Add(txtAddress2, 1, 1);
             tableLayoutPanel3.Controls.Add(txtCity, 1, 3);
             tableLayoutPanel3.Controls.Add(lblAdress, 0, 0);

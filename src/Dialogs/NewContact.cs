@@ -343,9 +343,8 @@ namespace DalviDor.Dialogs
             this.DisposeContactAndFramework();
 
             var success = false;
-            // On a failed login with no fix, fall back to the last database that worked. If it can
-            // no longer be found, the dialog closes. The loop then retries with whatever is
-            // selected.
+            // On a failed login with no fix, fall back to the last database that worked and retry.
+            // If there is none, or it can no longer be found, the dialog closes.
             while (!success)
             {
                 try
@@ -357,12 +356,10 @@ namespace DalviDor.Dialogs
                 {
                     if (!this.PromptAndUpdateAddressBooks(this, this.selectActDatabaseControl.SelectedItem as ABDatabaseItem))
                     {
-                        if(currentDB != null)
+                        if (currentDB == null || !this.SelectAddressbook(this.currentDB))
                         {
-                            if (!this.SelectAddressbook(this.currentDB))
-                            {
-                                this.Close();
-                            }
+                            this.Close();
+                            return;
                         }
                     }
                 }
@@ -471,6 +468,7 @@ namespace DalviDor.Dialogs
                 }
                 catch (Exception ex)
                 {
+                    helper.Dispose();
                     throw ex;
                 }
 
@@ -537,6 +535,11 @@ namespace DalviDor.Dialogs
                         selectActDatabaseControl.SelectedItem = selectActDatabaseControl.GetItems()[0];
                         return true;
                     }
+                }
+                else if (this.currentDB != null)
+                {
+                    // currentDB was found and selected.
+                    return (true);
                 }
             }
             catch (Exception)
