@@ -95,7 +95,8 @@ namespace DalviDor
                     Select(l =>
                     {
                         _logger.LogDebug($"{nameof(LoadTestPreferences)} (l = {l})");
-                        var f = l.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        // Empty fields are kept, so "Name," gives an empty value.
+                        var f = l.Split(new[] { ',' }, StringSplitOptions.None);
 
                         return new Act.Outlook.WebAPI.Contracts.Preference
                         {
