@@ -33,23 +33,24 @@ namespace DalviDor.Tests
                 var ben = new AddressBookEntry(null, "c-2", false, "Ben Cole", "Northwind Traders", "ben.cole@northwind.example");
                 var annaEdited = new AddressBookEntry(null, "c-1", false, "Anna Berg-Lund", "Contoso", "anna.berg@contoso.example");
                 var xia = new AddressBookEntry(null, "x-1", false, "Xia Young", "Contoso", "xia@contoso.example");
+                void ReconcileUntilTheFolderMatches(params AddressBookEntry[] entries)
+                {
+                    Assert.True(manager.ReconcileAddressBook(entries).Result);
+                    Assert.Equal(Lines(entries), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(entries))));
+                }
 
-                Assert.True(manager.ReconcileAddressBook(new[] { anna, ben }).Result);
-                Assert.Equal(Lines(anna, ben), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(anna, ben))));
+                ReconcileUntilTheFolderMatches(anna, ben);
 
-                Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
-                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
+                ReconcileUntilTheFolderMatches(annaEdited, xia);
 
                 // Changes made in Outlook since the last run are put right by the next one.
                 var items = manager.AddressBookFolder.Items.OfType<Outlook.ContactItem>().ToList();
                 items.Single(c => c.CustomerID == "x-1").Delete();
                 items.Single(c => c.CustomerID == "c-1").FullName = "Changed in Outlook";
-                Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
-                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
+                ReconcileUntilTheFolderMatches(annaEdited, xia);
 
                 manager.ClearAddressBook();
-                Assert.True(manager.ReconcileAddressBook(new[] { annaEdited, xia }).Result);
-                Assert.Equal(Lines(annaEdited, xia), AddInFixture.WaitFor(() => Folder(manager), f => f.SequenceEqual(Lines(annaEdited, xia))));
+                ReconcileUntilTheFolderMatches(annaEdited, xia);
 
                 // A run that fails after a successful one reports the failure.
                 Globals.ThisAddIn.outlookApplicationWrapper = new OutlookApplication(null);
