@@ -517,7 +517,7 @@ namespace DalviDor.Dialogs
         /// <summary>
         /// Gets the selected attendees
         /// </summary>
-        public List<EmbeddedActivityContact> ActivityFamily
+        public List<EmbeddedActivityContact> ActivityContacts
         {
             get
             {

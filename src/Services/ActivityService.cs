@@ -20,7 +20,7 @@ namespace DalviDor.Services
         private const int HISTORYTYPE2_EMAIL_ATTACHMENT = 102;
 
         private Act.Outlook.WebAPI.ILogSupport _logSupport;
-        private Act.Outlook.WebAPI.Repository.IApiClient _aplClient;
+        private Act.Outlook.WebAPI.Repository.IApiClient _apiClient;
         private Act.Outlook.WebAPI.Repository.IAttachmentsClient _attachmentsClient;
         private IPreferenceService _preferenceService;
 
@@ -30,7 +30,7 @@ namespace DalviDor.Services
         public ActivityService(Act.Outlook.WebAPI.Repository.IApiClient client, Act.Outlook.WebAPI.Repository.IAttachmentsClient attachments, IPreferenceService preferenceService, Act.Outlook.WebAPI.ILogSupport logSupport)
         {
             _logSupport = logSupport;
-            _aplClient = client;
+            _apiClient = client;
             _attachmentsClient = attachments;
             _preferenceService = preferenceService;
         }
@@ -109,7 +109,7 @@ namespace DalviDor.Services
                 _logSupport.LogDebug("HistoryPostAsync(history)");
                 // The history must exist first, because its returned Id is the key the attachment
                 // is posted under.
-                var historyResponse = await _aplClient.HistoryPostAsync(history).ConfigureAwait(false);
+                var historyResponse = await _apiClient.HistoryPostAsync(history).ConfigureAwait(false);
                 _logSupport.LogDebug($"historyResponse.StatusCode {historyResponse.StatusCode} - Id {historyResponse.Result.Id}");
                 historyId = historyResponse.Result.Id;
                 #endregion
@@ -160,9 +160,8 @@ namespace DalviDor.Services
         public async Task<string> AddHistory(IEnumerable<Act.Outlook.WebAPI.Contracts.Contact> contacts, OutlookApplication.MailItemData mailItemData,
                     HistoryRecordingOptions.HistoryEmailRecordingOption historyEmailRecordingOption, bool isPrivate)
         {
-            var newcont = contacts.Select(ab => new Act.Outlook.WebAPI.Contracts.EmbeddedContact { Id = ab.Id, DisplayName = ab.FullName }).ToList();
-            var result = await AddContactHistory(newcont, mailItemData, historyEmailRecordingOption, isPrivate);
-            return result;
+            var embeddedContacts = contacts.Select(ab => new Act.Outlook.WebAPI.Contracts.EmbeddedContact { Id = ab.Id, DisplayName = ab.FullName }).ToList();
+            return await AddContactHistory(embeddedContacts, mailItemData, historyEmailRecordingOption, isPrivate);
         }
 
   
@@ -179,7 +178,7 @@ namespace DalviDor.Services
                 _logSupport.LogDebug($"{activityOccurrence.ActivityTypeName} {activityOccurrence.Location} {activityOccurrence.Subject} {activityOccurrence.StartTime} {activityOccurrence.EndTime}");
 
                 _logSupport.LogDebug($"ContactPostAsync(contact)");
-                var activityOccurrenceResponse = await _aplClient.ActivitiesPostAsync(activityOccurrence).ConfigureAwait(false);
+                var activityOccurrenceResponse = await _apiClient.ActivitiesPostAsync(activityOccurrence).ConfigureAwait(false);
 
                 _logSupport.LogDebug($"contactResponse.StatusCode {activityOccurrenceResponse.StatusCode} - Id {activityOccurrenceResponse.Result.Id}");
 
@@ -223,13 +222,13 @@ namespace DalviDor.Services
                 {
                     // Outlook recipient collections are 1-based, so the loop runs from 1 to Count
                     // inclusive.
-                    for (int receiptCount = 1; receiptCount <= meeting.Recipients.Count; receiptCount++)
+                    for (int recipientIndex = 1; recipientIndex <= meeting.Recipients.Count; recipientIndex++)
                     {
                         // An unreadable recipient is logged and skipped, so one bad entry does not
                         // drop the rest.
                         try
                         {
-                            Recipient recipient = meeting.Recipients[receiptCount];
+                            Recipient recipient = meeting.Recipients[recipientIndex];
                             emailaddresses.Add(recipient.Address);
                         }
                         catch (Exception ex)
@@ -270,20 +269,19 @@ namespace DalviDor.Services
                 // without posting, and an empty contact list is not checked here.
                 if (optn == HistoryRecordingOptions.AppointmentEditCreateOption.EditAndCreate)
                 {
-                    bool? ok = false;
-                    ok = dlg.ShowDialog(true);
+                    bool? ok = dlg.ShowDialog(true);
                     if (ok == true)
                     {
                         activityOccurrence.ActivityTypeId = dlg.ChosenActivityType?.Id;
                         activityOccurrence.ActivityTypeName = dlg.ChosenActivityType?.Name;
-                        activityOccurrence.Contacts = dlg.ActivityFamily;
+                        activityOccurrence.Contacts = dlg.ActivityContacts;
                         activityOccurrence.Details = dlg.Details;
                         activityOccurrence.EndTime = dlg.EndDateTime;
                         // An alarm is set only when the dialog gives a non-zero lead time.
                         activityOccurrence.IsAlarmed = (dlg.AlarmMinutes != 0);
                         activityOccurrence.IsPrivate = dlg.Private;
                         activityOccurrence.IsTimeless = dlg.allDayCheck.IsChecked;
-                        activityOccurrence.LeadMinutes = (int?)dlg.AlarmMinutes;
+                        activityOccurrence.LeadMinutes = dlg.AlarmMinutes;
                         activityOccurrence.Location = dlg.Location;
                         activityOccurrence.StartTime = dlg.StartDateTime;
                         activityOccurrence.Subject = dlg.Regarding;
@@ -366,7 +364,7 @@ namespace DalviDor.Services
             _logSupport.BeginMethod("LoadHistoryType2s");
             try
             {
-                var result = await _aplClient.HistoryTypesGetAsync().ConfigureAwait(false);
+                var result = await _apiClient.HistoryTypesGetAsync().ConfigureAwait(false);
 
                 foreach (var t in result.Result)
                 {
@@ -393,7 +391,7 @@ namespace DalviDor.Services
             _logSupport.BeginMethod("LoadActivityTypes");
             try
             {
-                var result = await _aplClient.ActivityTypesGetAsync().ConfigureAwait(false);
+                var result = await _apiClient.ActivityTypesGetAsync().ConfigureAwait(false);
                 // Replaces the list as a whole; on failure the previous list stays in place.
                 ActivityTypes = result.Result.ToList();
                 success = true;
