@@ -44,7 +44,7 @@ namespace DalviDor.Dialogs
         /// Both collections are bound as ItemsSource in Window_Initialized. Changing them updates
         /// the two list boxes, so they must only be changed on the UI thread.
         /// </summary>
-        private ObservableCollection<Tuple<String, String>> eyelist = new ObservableCollection<Tuple<String, String>>();
+        private ObservableCollection<Tuple<String, String>> chooseFromList = new ObservableCollection<Tuple<String, String>>();
         private ObservableCollection<Tuple<String, String>> chosenlist = new ObservableCollection<Tuple<String, String>>();
 
         /// <summary>
@@ -288,8 +288,9 @@ namespace DalviDor.Dialogs
                 // The work runs off the UI thread so the API call can be awaited. The dialog
                 // itself and any change to the bound lists go back through the dispatcher.
                 // Awaiting BeginInvoke waits until the modal dialog closes, so dialogResult is
-                // read only after ShowDialog returns.
-                Task this_task = System.Threading.Tasks.Task.Run(async () =>
+                // read only after ShowDialog returns. Awaited, so a failure in the work reaches the
+                // catches below.
+                await System.Threading.Tasks.Task.Run(async () =>
                 {
                     bool? dialogResult = false;
                     await newContact.Dispatcher.BeginInvoke(new Action(() => { dialogResult = newContact.ShowDialog(); }));
@@ -321,8 +322,6 @@ namespace DalviDor.Dialogs
                         }
                     }
                 });
-                // Awaited, so a failure in the work reaches the catches below.
-                await this_task;
             }
             catch (Act.Outlook.WebAPI.Exceptions.WebApiException exp)
             {
@@ -401,7 +400,7 @@ namespace DalviDor.Dialogs
                 cmbFilterOptions.Items.Add(s);
             });
 
-            lstChooseFrom.ItemsSource = eyelist;
+            lstChooseFrom.ItemsSource = chooseFromList;
             lstSelected.ItemsSource = chosenlist;
 
             _log.WriteDebug(LOG_SOURCE, "<<Window_Initialized");
@@ -417,7 +416,7 @@ namespace DalviDor.Dialogs
             contactViewGroups = Globals.ThisAddIn.addinAPIHelper.Groups.Select(g => (g.Name, g.Id)).ToList();
             contactViewContacts = Globals.ThisAddIn.addinAPIHelper.Contacts.Select(c => (c.FullName, c.Id)).ToList();
 
-            // This raises CmbFilterOptions_SelectionChanged, which fills eyelist with all
+            // This raises CmbFilterOptions_SelectionChanged, which fills chooseFromList with all
             // contacts. That must happen before the seeded contacts are matched below, because
             // FindContact searches the items in the available list.
             this.cmbFilterOptions.SelectedIndex = 0;
@@ -434,7 +433,7 @@ namespace DalviDor.Dialogs
                     if (p != null)
                     {
                         chosenlist.Add(p);
-                        eyelist.Remove(p);
+                        chooseFromList.Remove(p);
                     }
                 }
             }
@@ -494,8 +493,7 @@ namespace DalviDor.Dialogs
             list.Items.Clear();
             foreach (var it in items)
             {
-                var t = it.ToTuple();
-                list.Items.Add(t);
+                list.Items.Add(it.ToTuple());
             }
             if (list.Items.Count == 0)
             {
@@ -515,29 +513,27 @@ namespace DalviDor.Dialogs
         /// </summary>
         private void ReloadChooseFromListBox(IEnumerable<(string, string)> items, string noValuesValue = "")
         {
-            eyelist.Clear();
+            chooseFromList.Clear();
             foreach (var it in items)
             {
-                var t = it.ToTuple();
-                eyelist.Add(t);
+                chooseFromList.Add(it.ToTuple());
             }
             lstChooseFrom.SelectedIndex = 0; // first item is always selected
         }
 
         /// <summary>
-        /// The loop always takes the first selected item. Removing it from eyelist also drops it
-        /// from SelectedItems, so the count goes down each pass until the selection is empty.
+        /// The loop always takes the first selected item. Removing it from chooseFromList also drops
+        /// it from SelectedItems, so the count goes down each pass until the selection is empty.
         /// </summary>
         private void MoveToSelected()
         {
             while (lstChooseFrom.SelectedItems.Count > 0)
             {
-                var p = lstChooseFrom.SelectedItems[0];
-                var q = p as Tuple<String, String>;
+                var q = lstChooseFrom.SelectedItems[0] as Tuple<String, String>;
                 // A contact already chosen from another view is not listed twice.
                 if (!chosenlist.Contains(q))
                     chosenlist.Add(q);
-                eyelist.Remove(q);
+                chooseFromList.Remove(q);
             }
         }
 
@@ -550,9 +546,8 @@ namespace DalviDor.Dialogs
         {
             while (lstSelected.SelectedItems.Count > 0)
             {
-                var p = lstSelected.SelectedItems[0];
-                var q = p as Tuple<String, String>;
-                eyelist.Add(q);
+                var q = lstSelected.SelectedItems[0] as Tuple<String, String>;
+                chooseFromList.Add(q);
                 chosenlist.Remove(q);
             }
         }

@@ -40,11 +40,11 @@ namespace DalviDor.Dialogs
         /// </summary>
         public new bool? ShowDialog(bool doInterop)
         {
-            var dialog = new System.Windows.Interop.WindowInteropHelper(this);
+            var helper = new System.Windows.Interop.WindowInteropHelper(this);
             // Parents the dialog to the host process's main window so it opens centred over it
             // (CenterOwner) and stays in front; WPF has no Window owner for a native host, so the
             // handle is set through the interop helper.
-            dialog.Owner = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
+            helper.Owner = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
             return base.ShowDialog();
         }
 
