@@ -20,9 +20,9 @@ namespace DalviDor
         public void LogError(Exception exception, [CallerMemberName] string method = "")
         {
             // WebApiException returns early, so the generic "failed" line is not written for it.
-            if (exception is WebApiException webAPiException)
+            if (exception is WebApiException webApiException)
             {
-                _log.WriteDebug("HistoryRecordingOptions", $"{method} * WebApiException: {webAPiException.StatusCode} {webAPiException.Message}");
+                _log.WriteDebug("HistoryRecordingOptions", $"{method} * WebApiException: {webApiException.StatusCode} {webApiException.Message}");
                 return;
             }
             else if (exception is System.Runtime.InteropServices.COMException comException)

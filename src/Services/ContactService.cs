@@ -186,18 +186,18 @@ namespace DalviDor.Services
                         return contactId;
                 }
 
-                public async Task<List<Contact>> GetContactFromEmail(string emailAddress, List<string> addtionalEmailAddresses)
+                public async Task<List<Contact>> GetContactFromEmail(string emailAddress, List<string> additionalEmailAddresses)
                 {
                         var queryOptions = new QueryOptions();
                         List<string> queryEmailAddress = new List<string>();
-                        if (addtionalEmailAddresses == null || addtionalEmailAddresses.Count == 0)
+                        if (additionalEmailAddresses == null || additionalEmailAddresses.Count == 0)
                         {
                                 queryOptions.Filter = $"tolower(emailaddress) eq '{emailAddress.ToLower().Replace("'", "''")}'";
                         }
                         else
                         {
-                                _logSupport.LogDebug($"Multiple Email fields searched = {String.Join(",", addtionalEmailAddresses)}");
-                                foreach (var field in addtionalEmailAddresses)
+                                _logSupport.LogDebug($"Multiple Email fields searched = {String.Join(",", additionalEmailAddresses)}");
+                                foreach (var field in additionalEmailAddresses)
                                 {
                                         // Fields whose names contain "customFields" are left out
                                         // of the filter. Only the remaining fields are ORed

@@ -23,22 +23,22 @@ internal static class Crypto
         // When the key is absent this object comes back with no members at all, so callers reading
         // User or Password get a runtime binder error.
         dynamic signOnNode = new ExpandoObject();
-        using var withBlock = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\ACT\APFWOutlookAddressBooks\1");
-        if (withBlock is null)
+        using var signOnKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\ACT\APFWOutlookAddressBooks\1");
+        if (signOnKey is null)
             return signOnNode;
 
-        object t = withBlock.GetValue("user");
+        object t = signOnKey.GetValue("user");
         // Each missing registry value becomes an empty string rather than null.
         string user = t is not null ? t.ToString() : string.Empty;
-        t = withBlock.GetValue("password");
+        t = signOnKey.GetValue("password");
         string password = t is not null ? t.ToString() : string.Empty;
         // An empty stored password is still passed to Decrypt.
         password = Crypto.Decrypt(password);
-        t = withBlock.GetValue("host");
+        t = signOnKey.GetValue("host");
         string host = t is not null ? t.ToString() : string.Empty;
-        t = withBlock.GetValue("database");
+        t = signOnKey.GetValue("database");
         string database = t is not null ? t.ToString() : string.Empty;
-        t = withBlock.GetValue("WebAPIURL");
+        t = signOnKey.GetValue("WebAPIURL");
         string uri = t is not null ? t.ToString() : string.Empty;
         signOnNode.User = user;
         signOnNode.Password = password;

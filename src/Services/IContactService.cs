@@ -12,7 +12,7 @@ public interface IContactService
     Task<ICollection<Contact>> LoadGroupContacts(string groupId, CancellationToken cancellationToken);
     IEnumerable<Contact> LoadSelectedGroupContacts(string groupId);
     Task<string> AddContact(Contact contact);
-    Task<List<Contact>> GetContactFromEmail(string emailAddress, List<string> addtionalEmailAddresses);
+    Task<List<Contact>> GetContactFromEmail(string emailAddress, List<string> additionalEmailAddresses);
     Task<List<Contact>> GetContactsFromEmail(List<string> contactEmails, List<string> additionalEmailAddresses);
     Task<List<string>> EmailFields();
 }

@@ -10,7 +10,7 @@ namespace DalviDor.Services;
 /// </summary>
 public class NotificationService : INotificationService
 {
-    private FailedToConnectMessageForm _unableToShow;
+    private FailedToConnectMessageForm _unableToConnectForm;
 
     public void ShowNotification(string title, string message)
     {
@@ -47,21 +47,21 @@ public class NotificationService : INotificationService
     /// </summary>
     public void ShowUnableToConnectNotification()
     {
-        _unableToShow = new FailedToConnectMessageForm();
-        _unableToShow.Closed += _unableToShow_Closed;
-        _unableToShow.Show();
+        _unableToConnectForm = new FailedToConnectMessageForm();
+        _unableToConnectForm.Closed += UnableToConnectForm_Closed;
+        _unableToConnectForm.Show();
     }
 
     /// <summary>
     /// Unhooks and disposes the window that closed, and clears the field when it holds that window,
     /// so the window can be garbage collected.
     /// </summary>
-    private void _unableToShow_Closed(object sender, System.EventArgs e)
+    private void UnableToConnectForm_Closed(object sender, System.EventArgs e)
     {
         var form = (FailedToConnectMessageForm)sender;
-        form.Closed -= _unableToShow_Closed;
+        form.Closed -= UnableToConnectForm_Closed;
         form.Dispose();
-        if (_unableToShow == form)
-            _unableToShow = null;
+        if (_unableToConnectForm == form)
+            _unableToConnectForm = null;
     }
 }
