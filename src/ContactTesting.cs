@@ -33,7 +33,7 @@ namespace DalviDor
 
                 // ToList forces the lazy query to run; without it no line would be read or posted.
                 // Each line is expected as "First,Last,Email".
-                var result = File.ReadLines(fileName).
+                File.ReadLines(fileName).
                     Select(l =>
                     {
                         _logger.LogDebug($"{nameof(LoadTestContacts)} (l = {l})");
@@ -186,7 +186,7 @@ namespace DalviDor
             {
                 _logger.BeginMethod();
 
-                var result = File.ReadLines(fileName).
+                File.ReadLines(fileName).
                     Select(l =>
                     {
                         _logger.LogDebug($"{nameof(EditTestContacts)} (l = {l})");

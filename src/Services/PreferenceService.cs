@@ -262,23 +262,23 @@ public class PreferenceService : IPreferenceService
     /// Appends the pair to its category's list, creating the list on first use; duplicates are
     /// kept.
     /// </summary>
-    private void AddToChangeSummary(ref Dictionary<string, List<KeyValuePair<string, string>>> cS,
-        string c /*Category*/, KeyValuePair<string, string> cP)
+    private void AddToChangeSummary(ref Dictionary<string, List<KeyValuePair<string, string>>> changeSummary,
+        string category, KeyValuePair<string, string> preference)
     {
         _logSupport.BeginMethod("AddToChangeSummary");
-        _logSupport.LogDebug(string.Format("category {0} preference {1}/{2}", c, cP.Key, cP.Value));
+        _logSupport.LogDebug(string.Format("category {0} preference {1}/{2}", category, preference.Key, preference.Value));
         List<KeyValuePair<string, string>> list;
-        if (cS.TryGetValue(c, out list))
+        if (changeSummary.TryGetValue(category, out list))
         {
-            _logSupport.LogDebug(string.Format("category {0} exists adding preference {1}/{2} to list", c, cP.Key,
-                cP.Value));
-            list.Add(cP);
+            _logSupport.LogDebug(string.Format("category {0} exists adding preference {1}/{2} to list", category, preference.Key,
+                preference.Value));
+            list.Add(preference);
         }
         else
         {
-            _logSupport.LogDebug(string.Format("adding category {0} and creating list with preference {1}/{2}", c,
-                cP.Key, cP.Value));
-            cS.Add(c, new List<KeyValuePair<string, string>> { cP });
+            _logSupport.LogDebug(string.Format("adding category {0} and creating list with preference {1}/{2}", category,
+                preference.Key, preference.Value));
+            changeSummary.Add(category, new List<KeyValuePair<string, string>> { preference });
         }
     }
 }

@@ -54,9 +54,7 @@ namespace DalviDor.WPF
             if (_canInvoke == null)
                 return true;
 
-            bool Result;
-            Result = _canInvoke(context);
-            return Result;
+            return _canInvoke(context);
         }
 
         /// <summary>
