@@ -176,11 +176,11 @@ namespace DalviDor {
 				if(contacts != null && contacts.Length > 0) {
 					commandBarManager.GetToolbarControls(myinspector, ref historyTypeCombo, ref privateCombo);
 					
-					// For an unsent item with a history combo, the combo is set to index 1 and the
-					// contacts are kept. HistoryInfo then picks both up when the item is sent.
+					// For an unsent item with a history combo, the combo is set to record history and
+					// the contacts are kept. HistoryInfo then picks both up when the item is sent.
 					if(sendandClose == false && historyTypeCombo != null) {
 						// This code is the common case, the user is creating a new item
-						historyTypeCombo.ListIndex = 1;
+						historyTypeCombo.ListIndex = CommandBarsHandler.RECORD_HISTORY_INDEX;
 						attachContacts = contacts;
 					}
 					else {
